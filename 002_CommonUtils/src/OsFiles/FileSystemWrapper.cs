@@ -7,8 +7,15 @@ namespace CommonUtils.OsFiles
     /// Windows file system
     /// System calls specific to the WIn32 API
     /// </summary>
-    public class FileSystemWrapper : FileSystemInterface
+    public class FileSystem : IFileSystem
     {
+        private DirectoryInfoWrapperInterface m_directoryInfo;
+
+        /// <summary>
+        /// Directories are read through the given wrapper, so they can be faked in tests.
+        /// </summary>
+        public FileSystem(DirectoryInfoWrapperInterface directoryInfo) { m_directoryInfo = directoryInfo; }
+
         /// <summary>
         /// File copy
         /// </summary>
@@ -82,16 +89,16 @@ namespace CommonUtils.OsFiles
         /// <param name="copySubDirs">true to copy sub directories</param>
         public void DirectoryCopy(string sourceDirName, string destDirName, bool copySubDirs)
         {
-            DirectoryInfo dir = new DirectoryInfo(sourceDirName);
+            m_directoryInfo.Init(sourceDirName);
             // Subdirectories are listed before the destination is created, so a destination nested
             // inside the source is not copied into itself.
-            DirectoryInfo[] dirs = dir.GetDirectories();
+            DirectoryInfo[] dirs = m_directoryInfo.GetDirectories();
 
             // If the destination directory doesn't exist, create it.
             if (!Directory.Exists(destDirName)) Directory.CreateDirectory(destDirName);
 
             // Get the file contents of the directory to copy.
-            FileInfo[] files = dir.GetFiles();
+            FileInfo[] files = m_directoryInfo.GetFiles();
             foreach (FileInfo file in files)
             {
                 string temppath = Path.Combine(destDirName, file.Name);

@@ -1,11 +1,11 @@
 using System.Xml;
 
-namespace CommonUtils.OsFiles
+namespace CommonUtils.OsFiles.XmlDocumentWrapper
 {
     /// <summary>
     /// Wrapper class for XmlDocument
     /// </summary>
-    public class XmlDocumentWrapper : XmlDocumentWrapperInterface
+    public class XmlDocumentWrapper : IXmlDocumentWrapper
     {
         /// <summary>
         /// One document per wrapper instance; every member delegates to it.
@@ -25,6 +25,11 @@ namespace CommonUtils.OsFiles
         /// Load and LoadXml replace the current contents of the document.
         /// </summary>
         public void Load(string fileName) { m_xmlDoc.Load(fileName); }
+        public void Load(string fileName, int maxCharacters, DtdProcessing dtdProcessing)
+        {
+            XmlReaderSettings settings = new XmlReaderSettings { MaxCharactersInDocument = maxCharacters, DtdProcessing = dtdProcessing };
+            using (XmlReader reader = XmlReader.Create(fileName, settings)) { m_xmlDoc.Load(reader); }
+        }
         public void LoadXml(string xml) { m_xmlDoc.LoadXml(xml); }
         public void Save(string fileName) { m_xmlDoc.Save(fileName); }
 

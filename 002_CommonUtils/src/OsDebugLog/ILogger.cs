@@ -1,0 +1,9 @@
+namespace CommonUtils.OsDebugLog
+{
+    /// <summary>
+    /// Newer name of LoggerInterface.
+    /// </summary>
+    public interface ILogger : LoggerInterface
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CommonUtils.OsFiles
+{
+    /// <summary>
+    /// Newer name of FileSystemInterface.
+    /// </summary>
+    public interface IFileSystem : FileSystemInterface
+    {
+    }
+}
