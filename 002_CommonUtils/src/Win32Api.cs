@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace CommonUtils
+namespace CommonUtils.Win32Api
 {
     public static class Win32Api
     {

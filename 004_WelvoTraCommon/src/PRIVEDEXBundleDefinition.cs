@@ -52,7 +52,7 @@ namespace WelvoTra_Common
         public Dictionary<string, ISelectableFeature> SelectableFeatures { get; set; }
 
         /// <summary>
-        /// Filled only when the selection mode is BurnFeatures, otherwise it stays empty.
+        /// Filled only when the selection mode is INSTALLATION_MODE, otherwise it stays empty.
         /// </summary>
         public Dictionary<string, InstallationMode> InstallationModes { get; set; }
 
@@ -113,8 +113,8 @@ namespace WelvoTra_Common
 
             this.ParseSelectableFeatures(xmlDocWrapper);
 
-            // Installation modes are only read, and only required, in BurnFeatures mode.
-            if (this.m_componentSelectionMode == ComponentSelectionMode.BurnFeatures)
+            // Installation modes are only read, and only required, in INSTALLATION_MODE mode.
+            if (this.m_componentSelectionMode == ComponentSelectionMode.INSTALLATION_MODE)
             {
                 this.ParseInstallationModes(xmlDocWrapper);
             }

@@ -41,7 +41,7 @@ namespace WelvoTra_Common.Localization
                         this.m_currentLcid = value;
                         this.m_currentLocale = this.m_locales[cultureName];
                     }
-                    else if (this.m_locales.ContainsKey(cultureName.Substring(0, 2)))
+                    else if (cultureName.Length >= 2 && this.m_locales.ContainsKey(cultureName.Substring(0, 2)))
                     {
                         // The WxlLocale file only supports the language not the region
                         // E.g. zh-hk doesn't exist but zh exists
