@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
+using CommonUtils.OsRegistry;
 
 namespace BootstrapperUX.Models
 {
@@ -16,6 +17,23 @@ namespace BootstrapperUX.Models
         public Bundle()
         {
 
+        }
+
+        /// <summary>
+        /// True when the bundle's uninstall key with the reboot-required suffix exists under HKLM in
+        /// any of the three uninstall paths.
+        /// </summary>
+        public static bool IsRebootPendingForBundle(string bundleId, IRegistryKeyWrapperProvider registryKeyWrapperProvider)
+        {
+            foreach (string uninstallPath in new[] { WelvoTraDefs.REG_UNINSTALL_PATH, WelvoTraDefs.REG_UNINSTALL_PATH_6432, WelvoTraDefs.REG_UNINSTALL_PATH_3264 })
+            {
+                string keyPath = uninstallPath + "\\" + bundleId + WelvoTra_Common.WelvoTraDefs.REG_REBOOT_REQUIRED_SUFFIX;
+                if (!registryKeyWrapperProvider.GetRegistryKeyWrapper().OpenLocalMachineSubKey(keyPath).IsNull())
+                {
+                    return true;
+                }
+            }
+            return false;
         }
     }
 }

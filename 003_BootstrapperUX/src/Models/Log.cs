@@ -6,6 +6,17 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 namespace BootstrapperUX.Models
 {
     /// <summary>
+    /// Log entry types from most to least severe, so a Level of Message passes every entry.
+    /// </summary>
+    public enum LogMessageType
+    {
+        Error,
+        Warning,
+        Notice,
+        Message
+    }
+
+    /// <summary>
     /// Base log entry. A null or empty message yields an empty Message and drops the prefix.
     /// </summary>
     class LogMessage

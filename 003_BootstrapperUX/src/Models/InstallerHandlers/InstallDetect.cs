@@ -2,9 +2,7 @@ using System;
 
 
 using WelvoTra_Common.InstalledInfs;
-using WelvoTra_Common.OperatingSystems;
 
-using BootstrapperUX.Utilities;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
 namespace BootstrapperUX.Models.InstallerHandlers
@@ -60,7 +58,7 @@ namespace BootstrapperUX.Models.InstallerHandlers
             {
                 // The installation mode lookup is an indexer, so a mode missing from the
                 // definition throws, and the caller's handler reports it.
-                var optionalInstallPlatforms = m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode];
+                var optionalInstallPlatforms = m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode].Features;
                 if (optionalInstallPlatforms.ContainsKey(packageId) && m_model.Engine.NumericVariables[packageId + "_Install"] == 1)
                 {
                     infInstalled = true;
@@ -261,10 +259,10 @@ namespace BootstrapperUX.Models.InstallerHandlers
                 {
                     if (package is InfComponentPackage || package is InfExtensionPackage)
                     {
-                        var optionalInstallPlatforms = m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode];
+                        var optionalInstallPlatforms = m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode].Features;
                         if (optionalInstallPlatforms.ContainsKey(package.Id))
                         {
-                            var operatingSystem = optionalInstallPlatforms[package.Id];
+                            var operatingSystem = optionalInstallPlatforms[package.Id].Architecture;
                             // A platform-specific package is skipped on any other platform. A null
                             // platform means the package applies to every platform.
                             if (operatingSystem != null && !string.Equals(operatingSystem, m_model.CurrentPlatform, StringComparison.InvariantCultureIgnoreCase))
@@ -278,7 +276,7 @@ namespace BootstrapperUX.Models.InstallerHandlers
                         {
                             m_model.Engine.NumericVariables[package.Id + "_Install"] = 0;
 
-                            if(m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode].ContainsKey(package.Id))
+                            if(m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode].Features.ContainsKey(package.Id))
                             {
                                 foreach (Payload payload in package.Payloads)
                                 {
@@ -302,7 +300,7 @@ namespace BootstrapperUX.Models.InstallerHandlers
                                 }
                             }
                         }
-                        else if(m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode].ContainsKey(package.Id))
+                        else if(m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode].Features.ContainsKey(package.Id))
                         {
                             m_model.Engine.NumericVariables[package.Id + "_Install"] = 1;
                         }

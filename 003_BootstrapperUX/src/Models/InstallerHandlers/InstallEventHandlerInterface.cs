@@ -1,6 +1,4 @@
 using System;
-using BootstrapperCore;
-using BootstrapperCore.Interfaces;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
 namespace BootstrapperUX.Models.InstallerHandlers

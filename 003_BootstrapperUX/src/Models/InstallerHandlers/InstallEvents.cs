@@ -1,5 +1,4 @@
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
-using BootstrapperCore;
 using WelvoTra_Common;
 
 namespace BootstrapperUX.Models.InstallerHandlers

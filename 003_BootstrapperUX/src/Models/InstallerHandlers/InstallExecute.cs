@@ -1,5 +1,4 @@
 using System;
-using BootstrapperCore;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
 namespace BootstrapperUX.Models.InstallerHandlers

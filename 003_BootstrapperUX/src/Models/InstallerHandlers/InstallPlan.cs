@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using BootstrapperCore;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using WelvoTra_Common;
 
@@ -50,7 +49,7 @@ namespace BootstrapperUX.Models.InstallerHandlers
 				// the command runs.
 				cmdLine += "-l \"[WixBundleLog_" + packageId + "]\" -ic \"" + m_model.BundlePaths.InfCacheFilePath + "\" -pi \"" + packageId + "\" -f ";
 
-				SelectableFeatureDef pdef = m_model.BundleDefinition.SelectableFeatures[packageId];
+				SelectableFeatureInf pdef = m_model.BundleDefinition.SelectableFeatures[packageId] as SelectableFeatureInf;
 
 				var payloads = package.Payloads;
 				// A payload whose type does not match its package type throws, which fails
