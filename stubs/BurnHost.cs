@@ -74,7 +74,6 @@ namespace BurnStandIn
         private string m_logFile;
         private IBootstrapperApplication m_ba;
         private Dispatcher m_baDispatcher;
-        private LaunchAction m_plannedAction;
         private int m_exitCode = -1;
 
         public int Run(string[] args, string baFolder)
@@ -200,7 +199,7 @@ namespace BurnStandIn
 
         private void DoPlan(LaunchAction action)
         {
-            m_plannedAction = action;
+            Log(LogLevel.Standard, "Planning action " + action);
             Call(() => m_ba.OnPlanBegin(m_packages.Count));
             m_relatedPlannedAbsent.Clear();
             foreach (var related in m_relatedBundles)

@@ -12,7 +12,8 @@ namespace Tests
         private static int Main(params string[] args)
         {
             Logger.Instance.LogFilePath = null;
-            return BootstrapperUtilityAppProgram.Main(args);
+            try { return BootstrapperUtilityAppProgram.Main(args); }
+            finally { Logger.Instance.LogFilePath = null; }
         }
 
         private static string PreInstall(TempDir dir, out int rc, params string[] packageArgs)

@@ -39,7 +39,9 @@ namespace Tests
         {
             string log = Path.Combine(m_dir.Path, "bundle.log");
             string arguments = string.Format("\"{0}\" /log \"{1}\" /bundle \"{2}\" \"CommonAppDataFolder={3}\" {4}", Host, log, BundleFolder, Path.Combine(m_dir.Path, "ProgramData"), string.Join(" ", args));
-            var process = Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            var start = new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            start.EnvironmentVariables["MONO_REGISTRY_PATH"] = TestRegistry.Folder;
+            var process = Process.Start(start);
             string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
             Assert.True(process.WaitForExit(60000), "the stand-in did not end");
             Log = System.IO.File.ReadAllText(log) + output;
@@ -136,6 +138,182 @@ namespace Tests
             using (var burn = new BurnRun(BurnRun.SetupXml.Replace("</SetupFlags>", "<SkipBlockExtensions>1</SkipBlockExtensions></SetupFlags>")).Run("/quiet"))
             {
                 Assert.Equal(0, burn.ExitCode);
+            }
+        }
+    }
+
+    public class InstalledBundleTests
+    {
+        private static BurnRun Installed(string mode = "Full")
+        {
+            var burn = new BurnRun(BurnRun.SetupXml.Replace(">Full<", ">" + mode + "<"));
+            burn.File(Path.Combine(burn.CacheFolder, "InstalledInfs.xml"), "<Infs><Inf><ID>Driver</ID><Name>driver.inf</Name><PublishedName>oem1.inf</PublishedName></Inf>" +
+                "<Inf><ID>DriverExtension</ID><Name>extension.inf</Name><PublishedName>oem2.inf</PublishedName></Inf></Infs>");
+            return burn;
+        }
+
+        [Fact]
+        public void RepairFollowsTheCacheFile()
+        {
+            using (var burn = Installed().Run("/quiet", "/repair", "WixBundleInstalled=1"))
+            {
+                Assert.Equal(0, burn.ExitCode);
+                Assert.Equal("1", burn.Variable("Driver_Installed"));
+                Assert.Equal("1", burn.Variable("DriverExtension_Installed"));
+                Assert.Contains("Executing package Driver, action Repair: -r -l", burn.Log);
+            }
+        }
+
+        [Fact]
+        public void AQuietRunOnAnInstalledBundleRepairs()
+        {
+            using (var burn = Installed().Run("/quiet", "WixBundleInstalled=1"))
+            {
+                Assert.Equal(0, burn.ExitCode);
+                Assert.Contains("Planning action Repair", burn.Log);
+            }
+        }
+
+        [Fact]
+        public void AnExtensionInNoModeIsNotRepaired()
+        {
+            using (var burn = Installed("DriverOnly").Run("/quiet", "/repair", "WixBundleInstalled=1"))
+            {
+                Assert.Equal(0, burn.ExitCode);
+                Assert.Equal("0", burn.Variable("DriverExtension_Installed"));
+                Assert.DoesNotContain("Executing package DriverExtension", burn.Log);
+            }
+        }
+
+        [Fact]
+        public void UninstallRemovesInfsOnlyWithUninstallAll()
+        {
+            using (var burn = Installed().Run("/quiet", "/uninstall", "WixBundleInstalled=1"))
+            {
+                Assert.Equal(0, burn.ExitCode);
+                Assert.Null(burn.Variable("Driver_UninstallCommand"));
+                Assert.Matches(@"Executing package Driver, action Uninstall: *\r?\n", burn.Log);
+            }
+            using (var burn = Installed().Run("/quiet", "-uninstallall"))
+            {
+                Assert.Equal(0, burn.ExitCode);
+                Assert.Contains("Planning action Uninstall", burn.Log);
+                Assert.StartsWith("-u -l", burn.Variable("Driver_UninstallCommand"));
+                Assert.Contains("Executing package Driver, action Uninstall: -u -l", burn.Log);
+            }
+        }
+    }
+
+    public class RelatedBundleTests
+    {
+        private const string Related = "{11111111-2222-3333-4444-555555555555}";
+
+        [Theory]
+        [InlineData("2.0.0.0", 101, "A newer version of this software is already installed.")]
+        [InlineData("1.0.0.0", 102, "Drivers is already installed in this version")]
+        public void ANewerOrSameBundleBlocks(string version, int exitCode, string message)
+        {
+            using (var burn = new BurnRun().Run("/quiet", "/related", Related + ":" + version, "WixBundleName=Drivers"))
+            {
+                Assert.Equal(exitCode, burn.ExitCode);
+                Assert.Contains(message, burn.Log);
+                Assert.DoesNotContain("Planning action", burn.Log);
+            }
+        }
+
+        [Fact]
+        public void AnOlderBundleIsUpgraded()
+        {
+            using (var burn = new BurnRun().Run("/quiet", "/related", Related + ":0.9.0.0"))
+            {
+                Assert.Equal(0, burn.ExitCode);
+                Assert.Contains("Removing related bundle " + Related, burn.Log);
+            }
+        }
+    }
+
+    public class RebootAndFailureTests
+    {
+        private const string Related = "{11111111-2222-3333-4444-555555555555}";
+
+        [Fact]
+        public void APackageThatNeedsARestartGives3010()
+        {
+            using (var burn = new BurnRun().Run("/quiet", "/restart", "Driver"))
+            {
+                Assert.Equal(3010, burn.ExitCode);
+            }
+        }
+
+        [Fact]
+        public void APendingRebootBlocksUnlessIgnored()
+        {
+            string key = @"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall\" + Related + ".RebootRequired";
+            Assert.NotNull(TestRegistry.Folder);
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key).Close();
+            try
+            {
+                using (var burn = new BurnRun().Run("/quiet", "/related", Related + ":0.9.0.0"))
+                {
+                    Assert.Equal(350, burn.ExitCode);
+                    Assert.Contains("A restart is pending from an earlier installation", burn.Log);
+                }
+                using (var burn = new BurnRun().Run("/quiet", "/related", Related + ":0.9.0.0", "-ignorereboot"))
+                {
+                    Assert.Equal(3010, burn.ExitCode);
+                    Assert.Contains("Executing package Driver", burn.Log);
+                }
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKey(key);
+            }
+        }
+
+        [Theory]
+        [InlineData("/fail Driver", 1603, "A fatal error occurred during installation.")]
+        [InlineData("/failelevation", 1604, "could not get the administrator rights")]
+        public void AFailureEndsTheRun(string failure, int exitCode, string message)
+        {
+            using (var burn = new BurnRun().Run(("/quiet " + failure).Split(' ')))
+            {
+                Assert.Equal(exitCode, burn.ExitCode);
+                Assert.Contains(message, burn.Log);
+            }
+        }
+
+        [Fact]
+        public void ModeWithoutAnInstallablePackageBlocks()
+        {
+            using (var burn = new BurnRun(BurnRun.SetupXml.Replace(">Full<", ">ExtensionOnly<")).Run("/quiet"))
+            {
+                Assert.Equal(1603, burn.ExitCode);
+                Assert.Contains("No INF is set for installation", burn.Log);
+            }
+        }
+
+        [Fact]
+        public void HelpLogsTheHelpText()
+        {
+            using (var burn = new BurnRun().Run("/quiet", "/help"))
+            {
+                Assert.Equal(0, burn.ExitCode);
+                Assert.Contains("/log log.txt - log to a specific file", burn.Log);
+                Assert.DoesNotContain("Executing package", burn.Log);
+            }
+        }
+
+        [Fact]
+        public void CacheAndExecuteStepsAreLogged()
+        {
+            using (var burn = new BurnRun().Run("/quiet"))
+            {
+                foreach (string step in new[] { "CachePackageBegin: CachePayloads=2, PackageCacheSize=0, PackageId=Driver", "CacheVerifyComplete: PackageId=Driver",
+                    "CachePackageComplete: PackageId=Driver", "ExecutePackageBegin: PackageId=Driver", "ExecuteProgress: OverallPercentage=100, PackageId=Driver",
+                    "ExecutePackageComplete: PackageId=Driver, Restart=None" })
+                {
+                    Assert.Contains("OnBurnEvent_" + step, burn.Log);
+                }
             }
         }
     }

@@ -79,16 +79,19 @@ namespace Tests
         [Fact]
         public void OpensExistingKeysAndReportsMissingOnes()
         {
-            using (var dir = new TempDir())
+            Assert.NotNull(TestRegistry.Folder);
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WrapperTest\Sub").Close();
+            try
             {
-                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", dir.Path);
-                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WrapperTest\Sub").Close();
-
                 var key = new RegistryKeyWrapperProvider().GetRegistryKeyWrapper().OpenLocalMachineSubKey(@"SOFTWARE\WrapperTest");
                 Assert.False(key.IsNull());
                 Assert.False(key.OpenSubKey("Sub").IsNull());
                 Assert.True(key.OpenSubKey("Missing").IsNull());
                 Assert.True(new RegistryKeyWrapper().OpenLocalMachineSubKey(@"SOFTWARE\Missing").IsNull());
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\WrapperTest");
             }
         }
     }

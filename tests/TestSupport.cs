@@ -27,6 +27,16 @@ namespace Tests
         public void Dispose() { try { Directory.Delete(Path, true); } catch (IOException) { } }
     }
 
+    /// <summary>
+    /// Mono's registry for this test run and the processes it starts; Mono reads the path once.
+    /// </summary>
+    public static class TestRegistry
+    {
+        public static readonly string Folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "registry" + Guid.NewGuid().ToString("N"));
+
+        static TestRegistry() { Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Folder); }
+    }
+
     public static class ConsoleCapture
     {
         /// <summary>
