@@ -83,8 +83,9 @@ namespace BootstrapperUX.Models
             CurrentPlatform = Engine.NumericVariables[BurnVariables.Burn_ProcessorArchitecture] == CommonUtils.OsSystem.Win32Api.PROCESSOR_ARCHITECTURE_AMD64 ? "x64" : "x86";
             ParseCommandLine();
 
-            // Burn lays the BA, Bundle.xml, the .wxl files and BootstrapperApplicationData.xml in one folder.
-            string baFolder = Path.GetDirectoryName(typeof(PRIVEDEXInstallBundle).Assembly.Location);
+            // Burn lays the BA, Bundle.xml, the .wxl files and BootstrapperApplicationData.xml in one
+            // folder, the base of the BA's AppDomain.
+            string baFolder = AppDomain.CurrentDomain.BaseDirectory;
             string bundleDefinitionXml = Path.Combine(baFolder, "Bundle.xml");
             Localization = new WxlLocalization();
             Localization.LoadConfiguration(bundleDefinitionXml, baFolder);
