@@ -382,18 +382,7 @@ namespace BurnStandIn
             return 0;
         }
 
-        public int EscapeString(string wzIn, StringBuilder wzOut, ref int cch)
-        {
-            string escaped = Regex.Replace(wzIn, @"[\[\]{}]", match => "[\\" + match.Value + "]");
-            if (cch <= escaped.Length)
-            {
-                cch = escaped.Length + 1;
-                return E_MOREDATA;
-            }
-            wzOut.Clear().Append(escaped);
-            cch = escaped.Length;
-            return 0;
-        }
+        public int EscapeString(string wzIn, StringBuilder wzOut, ref int cch) { throw new NotSupportedException("The BA escapes no strings."); }
 
         //---------------------------------------------------------------
         // Requests and the rest of IBootstrapperEngine
@@ -425,7 +414,7 @@ namespace BurnStandIn
 
         public int Elevate(IntPtr hwndParent) { return 0; }
 
-        public void EvaluateCondition(string condition, out bool value) { throw new NotSupportedException("Conditions are not evaluated by the Burn stand-in."); }
+        public void EvaluateCondition(string condition, out bool value) { throw new NotSupportedException("The BA evaluates no conditions."); }
 
         public void SendEmbeddedError(int errorCode, string message, int uiHint, out int result) { result = 0; }
 

@@ -79,7 +79,7 @@ namespace BootstrapperUX.Models
             OsRegistry = new RegistryKeyWrapperProvider();
 
             Version = Engine.VersionVariables[BurnVariables.Burn_WixBundleVersion];
-            IsInstalled = Engine.NumericVariables.Contains(BurnVariables.Burn_WixBundleInstalled) && Engine.NumericVariables[BurnVariables.Burn_WixBundleInstalled] == 1;
+            IsInstalled = Engine.NumericVariables[BurnVariables.Burn_WixBundleInstalled] == 1;
             CurrentPlatform = Engine.NumericVariables[BurnVariables.Burn_ProcessorArchitecture] == CommonUtils.OsSystem.Win32Api.PROCESSOR_ARCHITECTURE_AMD64 ? "x64" : "x86";
             ParseCommandLine();
 
