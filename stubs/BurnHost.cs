@@ -318,10 +318,13 @@ namespace BurnStandIn
         {
             value = 0;
             if (!m_variables.TryGetValue(name, out object variable)) return E_NOTFOUND;
-            return variable is long number ? Ok(value = number) : long.TryParse(Convert.ToString(variable), out value) ? 0 : E_NOTFOUND;
+            if (variable is long number)
+            {
+                value = number;
+                return 0;
+            }
+            return long.TryParse(Convert.ToString(variable), out value) ? 0 : E_NOTFOUND;
         }
-
-        private static int Ok(long ignored) { return 0; }
 
         public int GetVariableString(string name, IntPtr buffer, ref int cch)
         {
