@@ -49,10 +49,18 @@ namespace BootstrapperUX
                     m_container = new CompositionContainer(new AssemblyCatalog(typeof(WelvoTra).Assembly));
                     m_container.ComposeExportedValue(model);
                 }
-                // Settings that block the run are reported without detecting anything.
+                // Settings that block the run are reported without detecting anything; with the
+                // full UI the window shows their message, as a blocked detect does.
                 if (model.Result != InstallBundleResult.Blocked)
                 {
                     Engine.Detect();
+                    Dispatcher.Run();
+                }
+                else if (Command.Display == Display.Full)
+                {
+                    model.State = InstallBundleState.Finalize;
+                    model.Result = InstallBundleResult.Failed;
+                    RunOnUIThread(() => InstallerUIWindow.Show());
                     Dispatcher.Run();
                 }
                 // Without a window the log is where the result is read.
