@@ -301,6 +301,11 @@ namespace Tests
                 Assert.Contains("/log log.txt - log to a specific file", burn.Log);
                 Assert.DoesNotContain("Executing package", burn.Log);
             }
+            using (var burn = new BurnRun().Run("/quiet", "/help", "WixBundleInstalled=1"))
+            {
+                Assert.Contains("/log log.txt - log to a specific file", burn.Log);
+                Assert.Contains("Planning action Help", burn.Log);
+            }
         }
 
         [Fact]

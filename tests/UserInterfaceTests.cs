@@ -4,6 +4,8 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
+using System.Windows.Threading;
 using BootstrapperUX;
 using BootstrapperUX.Models;
 using BootstrapperUX.ViewModels;
@@ -77,7 +79,7 @@ namespace Tests
         /// The model as WelvoTra makes it for the full UI, with the window's view model whose
         /// message box and close are recorded here.
         /// </summary>
-        private InstallerUIWindowViewModel Window(bool installed = false)
+        private InstallerUIWindowViewModel Window(bool installed = false, Display display = Display.Full)
         {
             m_bundle.File("setup.xml", BurnRun.SetupXml);
             foreach (var variable in new Dictionary<string, string> { { "WixBundleVersion", "1.0.0.0" }, { "WixBundleInstalled", installed ? "1" : "0" },
@@ -87,7 +89,7 @@ namespace Tests
             }
             var bootstrapper = new WelvoTra();
             object command = new Command();
-            typeof(Command).GetField("display", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(command, Display.Full);
+            typeof(Command).GetField("display", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(command, display);
             typeof(BootstrapperApplication).GetProperty("Command").SetValue(bootstrapper, command);
             typeof(BootstrapperApplication).GetProperty("Engine").SetValue(bootstrapper, Activator.CreateInstance(typeof(Engine), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { m_engine }, null));
             return new InstallerUIWindowViewModel(new PRIVEDEXInstallBundle(bootstrapper))
@@ -172,6 +174,22 @@ namespace Tests
             Assert.Equal(new[] { "The installation completed successfully.", "A restart is required to complete the installation. Restart now?" }, m_notifications);
             Assert.Equal(accepted, window.Model.InstallApply.RebootAccepted);
             Assert.True(m_closed);
+        }
+
+        [Fact]
+        public void AFailedDetectOrPlanEndsAQuietRun()
+        {
+            foreach (Action<IBootstrapperApplication> fail in new Action<IBootstrapperApplication>[] { ba => ba.OnDetectComplete(-1), ba => ba.OnPlanComplete(-1) })
+            {
+                var model = Window(display: Display.None).Model;
+                var thread = new Thread(() => WelvoTra.Dispatcher = Dispatcher.CurrentDispatcher);
+                thread.Start();
+                thread.Join();
+                fail(model.Bootstrapper);
+                Assert.Equal(ReturnCode.ERROR, model.ReturnCode);
+                Assert.Equal(InstallBundleState.Finalize, model.State);
+                Assert.True(WelvoTra.Dispatcher.HasShutdownStarted);
+            }
         }
 
         [Fact]

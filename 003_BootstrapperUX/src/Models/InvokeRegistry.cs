@@ -17,8 +17,8 @@ namespace BootstrapperUX.Models
     /// </summary>
     public class InvokeRegistry
     {
-        [DllImport("advapi32.dll", SetLastError = true)]
-        static extern int RegDeleteKey(UIntPtr hKey, string lpSubKey, RegSAM samDesired, int Reserved, out UIntPtr phkResult);
+        [DllImport("advapi32.dll", EntryPoint = "RegDeleteKeyEx", SetLastError = true)]
+        static extern int RegDeleteKey(UIntPtr hKey, string lpSubKey, RegSAM samDesired, int Reserved);
 
         [DllImport("advapi32.dll", SetLastError = true)]
         static extern int RegCreateKey(UIntPtr hKey, string lpSubKey, out UIntPtr phkResult);
@@ -183,6 +183,8 @@ namespace BootstrapperUX.Models
                     if (ctorKeyOld != null)
                     {
                         result = (RegistryKey)ctorKeyOld.Invoke(new object[] { ptr, true, false, false, hive == _hiveKeys[RegistryHive.PerformanceData] });
+                        // The key owns ptr here, so the unused safe handle must not close it.
+                        ((SafeHandle)safeHandle).SetHandleAsInvalid();
                     }
                     else if (ctorKey != null)
                     {
@@ -274,6 +276,7 @@ namespace BootstrapperUX.Models
                     Marshal.WriteInt32(ptrValue, value);
 
                     uint setValue = RegSetValueEx(hkResult, name, 0, RegistryValueKind.DWord, ptrValue, cbData);
+                    Marshal.FreeHGlobal(ptrValue);
                     if (0 == setValue)
                         bRtn = true;
                 }
@@ -292,11 +295,10 @@ namespace BootstrapperUX.Models
         public static bool RegistryDeleteKey(RegHive hive, string key)
         {
             UIntPtr hkResult = UIntPtr.Zero;
-            UIntPtr hkDeletedKey;
             bool bRtn = false;
             try
             {
-                int deleteKey = RegDeleteKey((UIntPtr)(uint)hive, key, RegSAM.WOW64_64Key | RegSAM.AllAccess, 0, out hkDeletedKey);
+                int deleteKey = RegDeleteKey((UIntPtr)(uint)hive, key, RegSAM.WOW64_64Key | RegSAM.AllAccess, 0);
                 if (0 == deleteKey)
                     bRtn = true;
             }

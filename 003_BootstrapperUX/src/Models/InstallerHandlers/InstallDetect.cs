@@ -124,10 +124,18 @@ namespace BootstrapperUX.Models.InstallerHandlers
         {
             Log.Message($"OnBurnEvent_DetectComplete: Status={e.Status}");
 
-            // A failed detect ends here without a return code, message or shutdown.
+            // A failed detect ends the run with ERROR; without the full UI the dispatcher is shut
+            // down, with it the window shows the result.
             if (0 != e.Status)
             {
                 m_model.Result = InstallBundleResult.Failed;
+                m_model.ReturnCode = ReturnCode.ERROR;
+                m_model.ResultMessage = m_model.GetLocalizedString("Error_1603");
+                m_model.State = InstallBundleState.Finalize;
+                if (Display.Full != m_model.Display)
+                    WelvoTra.Dispatcher.InvokeShutdown();
+                else
+                    m_model.Bootstrapper.RunOnUIThread(() => m_model.Bootstrapper.InstallerUIWindow.Show());
                 return;
             }
 
@@ -177,8 +185,8 @@ namespace BootstrapperUX.Models.InstallerHandlers
                 else
                 {
                     // With no UI, an already installed bundle is repaired instead of installed
-                    // again.
-                    if (m_model.IsInstalled && m_model.InstallAction != LaunchAction.Uninstall)
+                    // again; help stays help.
+                    if (m_model.IsInstalled && m_model.InstallAction != LaunchAction.Uninstall && m_model.InstallAction != LaunchAction.Help)
                     {
                         m_model.InstallAction = LaunchAction.Repair;
                     }

@@ -141,10 +141,15 @@ namespace BootstrapperUX.Models.InstallerHandlers
 		{
 			Log.Message(string.Format("OnBurnEvent_PlanComplete: Status={0}", e.Status));
 
-			// A nonzero planning status fails the run before anything is applied.
+			// A nonzero planning status fails the run before anything is applied; a non-full UI
+			// shuts down at once since no window is waiting.
 			if (e.Status != 0)
 			{
 				m_model.Result = InstallBundleResult.Failed;
+				m_model.ReturnCode = ReturnCode.ERROR;
+				m_model.State = InstallBundleState.Finalize;
+				if (m_model.Display != Display.Full)
+					WelvoTra.Dispatcher.InvokeShutdown();
 				return;
 			}
 
