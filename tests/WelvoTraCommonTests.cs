@@ -94,6 +94,7 @@ namespace Tests
             var chinese = BundleDefinitionTests.Localization("zh-tw");
             Assert.Equal("Greeting T ext", chinese.GetString("IDS_Greeting"));
             Assert.Equal("Fixed T", chinese.GetString("IDS_Fixed"));
+            Assert.Equal("After T ext", chinese.GetString("IDS_After"));
         }
 
         [Fact]

@@ -111,8 +111,8 @@ namespace WelvoTra_Common.Localization
                     return MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
                 }
 
-                // Non right-to-left languages get DefaultDesktopOnly.
-                return MessageBoxOptions.DefaultDesktopOnly;
+                // Non right-to-left languages get the default options.
+                return 0;
             }
         }
 

@@ -72,7 +72,7 @@ namespace WelvoTra_Common.Localization
             {
                 this.m_localStrings[sId] = sValue;
             }
-            else
+            else if (!this.m_localStrings.ContainsKey(sId))
             {
                 this.m_localStrings.Add(sId, sValue);
             }
