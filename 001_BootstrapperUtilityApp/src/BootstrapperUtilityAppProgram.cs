@@ -184,11 +184,13 @@ namespace BootstrapperUtilityApp
 
                 // Read the log path argument
                 string downloadPath;
-                // The return code is ignored; a missing or empty value is caught by the null or
-                // empty check and thrown as MissingArgumentException, which the outer catch turns
-                // into exit code 1.
+                bool isHelpSet;
+                // The return code is ignored; unless help is asked for, a missing or empty value is
+                // caught by the null or empty check and thrown as MissingArgumentException, which
+                // the outer catch turns into exit code 1.
                 cmdParser.GetValue( BootstrapperUtilityAppDefs.CMD_LOG_PATH_ID, out downloadPath );
-                if ( string.IsNullOrEmpty( downloadPath ) )
+                cmdParser.IsSwitchSet( BootstrapperUtilityAppDefs.CMD_HELP_ID, out isHelpSet );
+                if ( string.IsNullOrEmpty( downloadPath ) && !isHelpSet )
                 {
                     throw new MissingArgumentException( "LogPath argument is missing (-l)" );
                 }
