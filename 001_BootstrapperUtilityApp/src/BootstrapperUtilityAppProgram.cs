@@ -183,20 +183,20 @@ namespace BootstrapperUtilityApp
                 }
 
                 // Read the log path argument
-                string downloadPath;
+                string logPath;
                 bool isHelpSet;
                 // The return code is ignored; unless help is asked for, a missing or empty value is
                 // caught by the null or empty check and thrown as MissingArgumentException, which
                 // the outer catch turns into exit code 1.
-                cmdParser.GetValue( BootstrapperUtilityAppDefs.CMD_LOG_PATH_ID, out downloadPath );
+                cmdParser.GetValue( BootstrapperUtilityAppDefs.CMD_LOG_PATH_ID, out logPath );
                 cmdParser.IsSwitchSet( BootstrapperUtilityAppDefs.CMD_HELP_ID, out isHelpSet );
-                if ( string.IsNullOrEmpty( downloadPath ) && !isHelpSet )
+                if ( string.IsNullOrEmpty( logPath ) && !isHelpSet )
                 {
                     throw new MissingArgumentException( "LogPath argument is missing (-l)" );
                 }
                 // Set before the app is created so everything the app logs goes to the requested
                 // file.
-                Logger.Instance.LogFilePath = downloadPath;
+                Logger.Instance.LogFilePath = logPath;
                 Logger.Instance.Log( LogLevel.D, "args = " + string.Join( " ", args ) );
 
                 // Run BootstrapperUtilityApp

@@ -7,15 +7,15 @@ namespace CommonUtils.OsFiles
     /// </summary>
     public class DirectoryInfoWrapper : DirectoryInfoWrapperInterface
     {
-        private DirectoryInfo m_direcoryInfo;
+        private DirectoryInfo m_directoryInfo;
 
         /// <summary>
         /// Init must be called before any other member, or they dereference a null field.
         /// </summary>
-        public void Init(string path) { m_direcoryInfo = new DirectoryInfo(path); }
-        public bool Exists() { return m_direcoryInfo.Exists; }
-        public DirectoryInfo[] GetDirectories() { return m_direcoryInfo.GetDirectories(); }
-        public FileInfo[] GetFiles() { return m_direcoryInfo.GetFiles(); }
+        public void Init(string path) { m_directoryInfo = new DirectoryInfo(path); }
+        public bool Exists() { return m_directoryInfo.Exists; }
+        public DirectoryInfo[] GetDirectories() { return m_directoryInfo.GetDirectories(); }
+        public FileInfo[] GetFiles() { return m_directoryInfo.GetFiles(); }
     }
 
 }

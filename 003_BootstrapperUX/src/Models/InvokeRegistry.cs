@@ -41,14 +41,14 @@ namespace BootstrapperUX.Models
         [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
         private static extern int GetModuleFileName(int hModule, StringBuilder strFullPath, int nSize);
 
-        public static string GetMfilename()
+        public static string GetModuleFilePath()
         {
             // The buffer holds at most 256 characters, so a longer module path comes back
             // truncated.
-            StringBuilder FullPath = new StringBuilder(256);
+            StringBuilder fullPath = new StringBuilder(256);
             // A module handle of 0 asks for the path of the current process's executable.
-            int rslt = GetModuleFileName(0, FullPath, FullPath.Capacity);
-            return FullPath.ToString();
+            int rslt = GetModuleFileName(0, fullPath, fullPath.Capacity);
+            return fullPath.ToString();
         }
 
         [Flags]
@@ -134,7 +134,7 @@ namespace BootstrapperUX.Models
         /// native errors, and PlatformNotSupportedException on non-NT systems or when the major OS
         /// version is 5 or lower.
         /// </summary>
-        public static RegistryKey OpenBKey(RegistryHive regHive, RegHiveType regType)
+        public static RegistryKey OpenBaseKey(RegistryHive regHive, RegHiveType regType)
         {
             var hive = _hiveKeys[regHive];
 

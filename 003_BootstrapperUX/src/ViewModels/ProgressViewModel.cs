@@ -35,10 +35,10 @@ namespace BootstrapperUX.ViewModels
         /// </summary>
         private void Cancel()
         {
-            var window = InstallerUIWindowViewModel;
-            if (window.ShowNotification(window.Model.GetLocalizedString("IDS_Progress_CancelConfirm"), NotificationButtons.YesNo, NotificationImages.Question) == NotificationResults.Yes)
+            var windowViewModel = InstallerUIWindowViewModel;
+            if (windowViewModel.ShowNotification(windowViewModel.Model.GetLocalizedString("IDS_Progress_CancelConfirm"), NotificationButtons.YesNo, NotificationImages.Question) == NotificationResults.Yes)
             {
-                window.Model.Result = InstallBundleResult.Cancelled;
+                windowViewModel.Model.Result = InstallBundleResult.Cancelled;
             }
         }
     }

@@ -28,16 +28,16 @@ namespace WelvoTra_Common.InstalledInfs {
                 var installedInf = new InstalledInf();
                 // Each of the three child elements is required: a missing one aborts parsing of
                 // every entry, not just this one.
-                var tmpPackageIdNode = installedInfNode.SelectSingleNode(".//" + InstalledInfsDefs.XML_PACKAGE_ID)
-                                    ?? throw new ArgumentNullException("packageIdNode");
-                var tmpNameNode = installedInfNode.SelectSingleNode(".//" + InstalledInfsDefs.XML_INF_NAME)
-                               ?? throw new ArgumentNullException("nameNode");
-                var tmpPublishedNameNode = installedInfNode.SelectSingleNode(".//" + InstalledInfsDefs.XML_INF_PUBLISHED_NAME)
-                                        ?? throw new ArgumentNullException("publishedNameNode");
+                var packageIdNode = installedInfNode.SelectSingleNode(".//" + InstalledInfsDefs.XML_PACKAGE_ID)
+                                 ?? throw new ArgumentNullException("packageIdNode");
+                var nameNode = installedInfNode.SelectSingleNode(".//" + InstalledInfsDefs.XML_INF_NAME)
+                            ?? throw new ArgumentNullException("nameNode");
+                var publishedNameNode = installedInfNode.SelectSingleNode(".//" + InstalledInfsDefs.XML_INF_PUBLISHED_NAME)
+                                     ?? throw new ArgumentNullException("publishedNameNode");
 
-                installedInf.PackageId = tmpPackageIdNode.InnerText;
-                installedInf.Name = tmpNameNode.InnerText;
-                installedInf.PublishedName = tmpPublishedNameNode.InnerText;
+                installedInf.PackageId = packageIdNode.InnerText;
+                installedInf.Name = nameNode.InnerText;
+                installedInf.PublishedName = publishedNameNode.InnerText;
 
                 InstalledInfs.Add(installedInf);
             }

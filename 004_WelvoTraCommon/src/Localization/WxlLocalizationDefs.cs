@@ -97,7 +97,7 @@ namespace WelvoTra_Common.Localization
         public const string PROGRESS_TITLE = "IDS_Progress_Title";
 
         /// <summary>
-        /// Both this and PROGRESS_INITILIALIZING use the "ProgressVerb" Ids, while the cancel
+        /// Both this and PROGRESS_INITIALIZING use the "ProgressVerb" Ids, while the cancel
         /// confirmation and the titles use plain "Progress" Ids.
         /// </summary>
         public const string PROGRESS_CANCELLING = "IDS_ProgressVerb_Cancelling";
@@ -105,11 +105,7 @@ namespace WelvoTra_Common.Localization
         public const string PROGRESS_TITLE_INSTALL = "IDS_Progress_Title_Install";
         public const string PROGRESS_TITLE_REPAIR = "IDS_Progress_Title_Repair";
         public const string PROGRESS_TITLE_UNINSTALL = "IDS_Progress_Title_Uninstall";
-        /// <summary>
-        /// The constant name is misspelled but the value is spelled correctly; callers must use the
-        /// name as it stands, and only the value has to match the localization entry.
-        /// </summary>
-        public const string PROGRESS_INITILIALIZING = "IDS_ProgressVerb_Initializing";
+        public const string PROGRESS_INITIALIZING = "IDS_ProgressVerb_Initializing";
         public const string PROGRESS_UNINSTALL = "IDS_ProgressVerb_Uninstall";
         public const string PROGRESS_UPGRADE = "IDS_ProgressVerb_Upgrade";
         public const string PROGRESS_INSTALL = "IDS_ProgressVerb_Install";

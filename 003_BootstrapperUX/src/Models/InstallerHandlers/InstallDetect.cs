@@ -53,20 +53,20 @@ namespace BootstrapperUX.Models.InstallerHandlers
         /// </summary>
         void ValidateInfInstallation()
         {
-            bool infInstalled = false;
+            bool infSelected = false;
             foreach (var packageId in m_model.Bundle.Packages.Keys)
             {
                 // The installation mode lookup is an indexer, so a mode missing from the
                 // definition throws, and the caller's handler reports it.
-                var optionalInstallPlatforms = m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode].Features;
-                if (optionalInstallPlatforms.ContainsKey(packageId) && m_model.Engine.NumericVariables[packageId + "_Install"] == 1)
+                var modeFeatures = m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode].Features;
+                if (modeFeatures.ContainsKey(packageId) && m_model.Engine.NumericVariables[packageId + "_Install"] == 1)
                 {
-                    infInstalled = true;
+                    infSelected = true;
                     break;
                 }
             }
 
-            if (!infInstalled)
+            if (!infSelected)
             {
                 Log.Error($@"No INF is set for installation");
                 m_model.Result = InstallBundleResult.Blocked;
@@ -267,13 +267,13 @@ namespace BootstrapperUX.Models.InstallerHandlers
                 {
                     if (package is InfComponentPackage || package is InfExtensionPackage)
                     {
-                        var optionalInstallPlatforms = m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode].Features;
-                        if (optionalInstallPlatforms.ContainsKey(package.Id))
+                        var modeFeatures = m_model.BundleDefinition.InstallationModes[m_model.BundleSettings.InstallationMode].Features;
+                        if (modeFeatures.ContainsKey(package.Id))
                         {
-                            var operatingSystem = optionalInstallPlatforms[package.Id].Architecture;
+                            var architecture = modeFeatures[package.Id].Architecture;
                             // A platform-specific package is skipped on any other platform. A null
                             // platform means the package applies to every platform.
-                            if (operatingSystem != null && !string.Equals(operatingSystem, m_model.CurrentPlatform, StringComparison.InvariantCultureIgnoreCase))
+                            if (architecture != null && !string.Equals(architecture, m_model.CurrentPlatform, StringComparison.InvariantCultureIgnoreCase))
                             {
                                 m_model.Engine.NumericVariables[package.Id + "_Install"] = 0;
                                 return;

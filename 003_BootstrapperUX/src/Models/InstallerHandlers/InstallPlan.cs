@@ -49,28 +49,28 @@ namespace BootstrapperUX.Models.InstallerHandlers
 				// the command runs.
 				cmdLine += "-l \"[WixBundleLog_" + packageId + "]\" -ic \"" + m_model.BundlePaths.InfCacheFilePath + "\" -pi \"" + packageId + "\" -f ";
 
-				SelectableFeatureInf pdef = m_model.BundleDefinition.SelectableFeatures[packageId] as SelectableFeatureInf;
+				SelectableFeatureInf feature = m_model.BundleDefinition.SelectableFeatures[packageId] as SelectableFeatureInf;
 
 				var payloads = package.Payloads;
 				// A payload whose type does not match its package type throws, which fails
 				// planning for that package.
-				foreach (var pl in payloads)					//We pass to the InfInstaller just the infs
+				foreach (var payload in payloads)					//We pass to the InfInstaller just the infs
 				{
-					if (pl is InfComponentPayload)
+					if (payload is InfComponentPayload)
 					{
 						if (!(package is InfComponentPackage))
 						{
 							throw new System.Exception("Error, package is not InfComponentPackage");
 						}
 
-						if (pdef.Files.Contains(pl.Name))
+						if (feature.Files.Contains(payload.Name))
 						{
-							sb.Append("'" + pl.Name + "',");
+							sb.Append("'" + payload.Name + "',");
 						}
 					}
-					else if (pl is InfExtensionPayload)
+					else if (payload is InfExtensionPayload)
 					{
-						InfExtensionPayload payloadExt = pl as InfExtensionPayload;
+						InfExtensionPayload payloadExt = payload as InfExtensionPayload;
 						if (payloadExt == null)
 							throw new ArgumentNullException("payloadExt");
 
@@ -79,7 +79,7 @@ namespace BootstrapperUX.Models.InstallerHandlers
 							throw new System.Exception("Error, package is not InfExtensionPackage");
 						}
 
-						if (pdef.Files.Contains(payloadExt.Name) && payloadExt.InfPath != null)
+						if (feature.Files.Contains(payloadExt.Name) && payloadExt.InfPath != null)
 						{
 							sb.Append("'" + payloadExt.InfPath + "',");
 						}
