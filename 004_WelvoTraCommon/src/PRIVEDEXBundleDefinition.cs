@@ -97,9 +97,9 @@ namespace WelvoTra_Common
 
             this.SupportedArchitectures = new List<string>();
 
-            // The load caps input at 1048576 bytes (1 MB) and prohibits DTDs.
+            // The load caps input at XML_MAX_CHARACTERS (1 MB) and prohibits DTDs.
             IXmlDocumentWrapper xmlDocWrapper = xmlDocumentWrapperProvider.GetXmlDocumentWrapper();
-            xmlDocWrapper.Load(bundleDefXmlFile, 1048576, DtdProcessing.Prohibit);
+            xmlDocWrapper.Load(bundleDefXmlFile, WelvoTraDefs.XML_MAX_CHARACTERS, DtdProcessing.Prohibit);
 
             // Order matters: installation modes check their feature ids against
             // SelectableFeatures, so features must be parsed first.

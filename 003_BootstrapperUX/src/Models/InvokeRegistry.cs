@@ -115,18 +115,18 @@ namespace BootstrapperUX.Models
         };
 
         /// <summary>
-        /// The same predefined handles in decimal. For example, 2147483650u is 0x80000002, matching
-        /// RegHive.HKEY_LOCAL_MACHINE.
+        /// The predefined handles; the three that RegHive lacks are given in decimal, for example
+        /// 2147483652u is 0x80000004.
         /// </summary>
         static Dictionary<RegistryHive, UIntPtr> _hiveKeys = new Dictionary<RegistryHive, UIntPtr>
         {
             { RegistryHive.PerformanceData, new UIntPtr(2147483652u) },
-            { RegistryHive.CurrentUser, new UIntPtr(2147483649u) },
-            { RegistryHive.Users, new UIntPtr(2147483651u) },
-            { RegistryHive.ClassesRoot, new UIntPtr(2147483648u) },
+            { RegistryHive.CurrentUser, new UIntPtr((uint)RegHive.HKEY_CURRENT_USER) },
+            { RegistryHive.Users, new UIntPtr((uint)RegHive.HKEY_USERS) },
+            { RegistryHive.ClassesRoot, new UIntPtr((uint)RegHive.HKEY_CLASSES_ROOT) },
             { RegistryHive.CurrentConfig, new UIntPtr(2147483653u) },
             { RegistryHive.DynData, new UIntPtr(2147483654u) },
-            { RegistryHive.LocalMachine, new UIntPtr(2147483650u) }
+            { RegistryHive.LocalMachine, new UIntPtr((uint)RegHive.HKEY_LOCAL_MACHINE) }
         };
         /// <summary>
         /// Opens the root of a hive in the requested view and wraps the native handle in a managed

@@ -13,9 +13,9 @@ namespace WelvoTra_Common.InstalledInfs {
             m_xmlDocumentWrapper = xmlDocumentWrapper;
             InstalledInfs = new List<InstalledInf>();
             // The whole file is loaded and parsed here, so construction fails on an unreadable
-            // path or malformed XML before any entry is read; 1048576 is passed with DTD
-            // processing prohibited.
-            xmlDocumentWrapper.Load(installedInfsXmlPath, 1048576,
+            // path or malformed XML before any entry is read; XML_MAX_CHARACTERS is passed with
+            // DTD processing prohibited.
+            xmlDocumentWrapper.Load(installedInfsXmlPath, WelvoTraDefs.XML_MAX_CHARACTERS,
                                                           DtdProcessing.Prohibit);
             ParseInstalledInfs();
         }

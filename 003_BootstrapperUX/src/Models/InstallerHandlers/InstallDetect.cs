@@ -214,7 +214,7 @@ namespace BootstrapperUX.Models.InstallerHandlers
 
                     // Keeps a specific code already set, such as PENDING_REBOOT or
                     // NEWER_PRODUCT_FOUND; ERROR is used only when none was set.
-                    if (m_model.ReturnCode == 0)
+                    if (m_model.ReturnCode == ReturnCode.SUCCESS)
                     {
                         m_model.ReturnCode = ReturnCode.ERROR;
                     }
