@@ -236,8 +236,7 @@ namespace BootstrapperUtilityApp
                 // The declaration goes before the current document element; if the document is
                 // empty, the root is null and InsertBefore appends it.
                 XmlDeclaration pkgCacheDecl = pkgCache.CreateXmlDeclaration( "1.0", "UTF-8", null );
-                XmlElement pkgCackeRootTagNode = pkgCache.GetDocumentElement();
-                pkgCache.InsertBefore( pkgCacheDecl, pkgCackeRootTagNode );
+                pkgCache.InsertBefore( pkgCacheDecl, pkgCache.GetDocumentElement() );
 
                 XmlElement installedPackagesTagNode = pkgCache.CreateElement( "InstalledPackages" );
 

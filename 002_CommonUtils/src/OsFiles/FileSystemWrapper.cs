@@ -164,15 +164,12 @@ namespace CommonUtils.OsFiles
         /// </summary>
         public string GetVersionFromINF(string path)
         {
-            var line = File.ReadLines(path);
-            string[] ret;
-            foreach (var item in line)
+            foreach (var line in File.ReadLines(path))
             {
-                if (item.Contains("extension_version"))
+                if (line.Contains("extension_version"))
                 {
-                    ret = item.Split('=');
                     // A matching line with no '=' leaves only one element, so this index throws.
-                    return ret[1];
+                    return line.Split('=')[1];
                 }
             }
             // Null means no line mentioned the key.
@@ -185,15 +182,11 @@ namespace CommonUtils.OsFiles
         /// </summary>
         public string GetExtensionIDFromINF(string path)
         {
-            var line = File.ReadLines(path);
-            string[] ret;
-            foreach (var item in line)
+            foreach (var line in File.ReadLines(path))
             {
-                if (item.Contains("extension_id"))
+                if (line.Contains("extension_id"))
                 {
-                    ret = item.Split('=');
-                    ret[1] = ret[1].Trim();
-                    return ret[1];
+                    return line.Split('=')[1].Trim();
                 }
             }
             return null;

@@ -47,7 +47,7 @@ namespace BootstrapperUX.Models
             // truncated.
             StringBuilder fullPath = new StringBuilder(256);
             // A module handle of 0 asks for the path of the current process's executable.
-            int rslt = GetModuleFileName(0, fullPath, fullPath.Capacity);
+            GetModuleFileName(0, fullPath, fullPath.Capacity);
             return fullPath.ToString();
         }
 
@@ -148,9 +148,8 @@ namespace BootstrapperUX.Models
                            RegSAM.CreateSubKey |
                            RegSAM.EnumerateSubKeys |
                            _accMasks[regType];
-                var ptr = IntPtr.Zero;
                 // An empty subkey name opens the hive root itself.
-                var res = RegOpenKeyEx(hive, String.Empty, 0, (uint)mask, out ptr);
+                var res = RegOpenKeyEx(hive, String.Empty, 0, (uint)mask, out IntPtr ptr);
                 if (res == 0)
                 {
 
@@ -269,10 +268,9 @@ namespace BootstrapperUX.Models
                 int res = RegCreateKeyEx((UIntPtr)(uint)hive, key, 0, null, RegOption.NonVolatile, RegSAM.WOW64_64Key | RegSAM.AllAccess, UIntPtr.Zero, out hkResult, out lpdwDisposition);
                 if (0 == res)
                 {
-                    IntPtr ptrValue = IntPtr.Zero;
                     // Int32 marshals to 4 bytes, the size REG_DWORD data requires.
                     int cbData = Marshal.SizeOf(typeof(Int32));
-                    ptrValue = Marshal.AllocHGlobal(cbData);
+                    IntPtr ptrValue = Marshal.AllocHGlobal(cbData);
                     Marshal.WriteInt32(ptrValue, value);
 
                     uint setValue = RegSetValueEx(hkResult, name, 0, RegistryValueKind.DWord, ptrValue, cbData);

@@ -141,8 +141,7 @@ namespace BootstrapperUX.Models
             // overwrites the earlier value.
             foreach (XmlNode node in setupFlagsNode.ChildNodes)
             {
-                var name = node.Name;
-                switch (name)
+                switch (node.Name)
                 {
                     case MIN_BATTERY_LEVEL:
                         var minBatteryValue = 0;

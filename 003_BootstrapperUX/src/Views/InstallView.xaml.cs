@@ -24,10 +24,9 @@ namespace BootstrapperUX.Views
             // InitializeComponent must run before any named control is touched; until then
             // AgreeCheckBox and the buttons are null.
             InitializeComponent();
-            System.Windows.Forms.FlowDirection dir = viewModel.InstallerUIWindowViewModel.FlowDirection;
             // The window's Windows Forms flow direction is mapped by hand onto the WPF controls;
             // only the check box is mirrored and moved to the right edge.
-            if (System.Windows.Forms.FlowDirection.RightToLeft == dir)
+            if (System.Windows.Forms.FlowDirection.RightToLeft == viewModel.InstallerUIWindowViewModel.FlowDirection)
             {
                 AgreeCheckBox.FlowDirection = System.Windows.FlowDirection.RightToLeft;
                 AgreeCheckBox.HorizontalAlignment = HorizontalAlignment.Right;

@@ -22,11 +22,10 @@ namespace BootstrapperUX.Views
             // Named controls exist only after InitializeComponent, so direction and text are set
             // afterwards.
             InitializeComponent();
-            System.Windows.Forms.FlowDirection dir = viewModel.InstallerUIWindowViewModel.FlowDirection;
 
             // Only the title and message are mirrored for right-to-left; the button row keeps its
             // right alignment.
-            if (System.Windows.Forms.FlowDirection.RightToLeft == dir)
+            if (System.Windows.Forms.FlowDirection.RightToLeft == viewModel.InstallerUIWindowViewModel.FlowDirection)
             {
                 ModifyTitleLabel.FlowDirection = System.Windows.FlowDirection.RightToLeft;
                 ModifyMessageTextBlock.FlowDirection = System.Windows.FlowDirection.RightToLeft;

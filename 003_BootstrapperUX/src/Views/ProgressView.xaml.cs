@@ -19,10 +19,9 @@ namespace BootstrapperUX.Views
         {
             DataContext = viewModel;
             InitializeComponent();
-            System.Windows.Forms.FlowDirection dir = viewModel.InstallerUIWindowViewModel.FlowDirection;
 
             // For right-to-left the progress bar is mirrored too, so it fills from the right.
-            if (System.Windows.Forms.FlowDirection.RightToLeft == dir)
+            if (System.Windows.Forms.FlowDirection.RightToLeft == viewModel.InstallerUIWindowViewModel.FlowDirection)
             {
                 ProgressTitleLabel.FlowDirection = System.Windows.FlowDirection.RightToLeft;
                 ProgressMessageTextBlock.FlowDirection = System.Windows.FlowDirection.RightToLeft;

@@ -290,7 +290,7 @@ namespace BootstrapperUX.Models.InstallerHandlers
                                 {
                                     // An extension is selected if any of its payloads is an
                                     // InfExtensionPayload that has an InfPath.
-                                    if (payload is InfExtensionPayload && (payload as InfExtensionPayload).InfPath != null)
+                                    if (payload is InfExtensionPayload extensionPayload && extensionPayload.InfPath != null)
                                     {
                                         m_model.Engine.NumericVariables[package.Id + "_Install"] = 1;
                                         Log.Warning("Warning! Installation mode \"" + m_model.BundleSettings.InstallationMode +"\" skipped the Extension \"" + package.DisplayName + "\" because the file is not in the folder \"Extensions\"");

@@ -40,9 +40,9 @@ namespace BootstrapperUX.Models.InstallerHandlers
             m_model.ReturnCode = ReturnCode.ERROR;
 
             // Returning Error in the result args tells Burn to stop the current operation.
-            if (e is ResultEventArgs)
+            if (e is ResultEventArgs resultArgs)
             {
-                (e as ResultEventArgs).Result = Result.Error;
+                resultArgs.Result = Result.Error;
             }
 
             var window = m_model.Bootstrapper.InstallerUIWindow as Views.InstallerUIWindow;

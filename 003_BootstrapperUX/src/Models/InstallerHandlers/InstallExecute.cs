@@ -72,8 +72,7 @@ namespace BootstrapperUX.Models.InstallerHandlers
 			{
 				var package = m_model.Bundle.Packages[e.PackageId];
 				// A null entry from the package lookup falls back to the engine's package id.
-				var packageId = package != null ? package.Id : e.PackageId;
-				m_model.CurrentPackage = packageId;
+				m_model.CurrentPackage = package != null ? package.Id : e.PackageId;
 			}
 			catch (Exception ex)
 			{

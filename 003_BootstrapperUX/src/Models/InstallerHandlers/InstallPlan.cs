@@ -36,8 +36,6 @@ namespace BootstrapperUX.Models.InstallerHandlers
 		{
 			Log.Message(string.Format("PlanPackage({0}, {1})", packageId, requestState));
 
-			RequestState rs = requestState;
-
 			// We can specify some custom arguments for specific packages
 			var package = m_model.Bundle.Packages[packageId];
 			if (package is InfComponentPackage || package is InfExtensionPackage)
@@ -51,10 +49,9 @@ namespace BootstrapperUX.Models.InstallerHandlers
 
 				SelectableFeatureInf feature = m_model.BundleDefinition.SelectableFeatures[packageId] as SelectableFeatureInf;
 
-				var payloads = package.Payloads;
 				// A payload whose type does not match its package type throws, which fails
 				// planning for that package.
-				foreach (var payload in payloads)					//We pass to the InfInstaller just the infs
+				foreach (var payload in package.Payloads)					//We pass to the InfInstaller just the infs
 				{
 					if (payload is InfComponentPayload)
 					{
@@ -68,12 +65,8 @@ namespace BootstrapperUX.Models.InstallerHandlers
 							sb.Append("'" + payload.Name + "',");
 						}
 					}
-					else if (payload is InfExtensionPayload)
+					else if (payload is InfExtensionPayload payloadExt)
 					{
-						InfExtensionPayload payloadExt = payload as InfExtensionPayload;
-						if (payloadExt == null)
-							throw new ArgumentNullException("payloadExt");
-
 						if (!(package is InfExtensionPackage))
 						{
 							throw new System.Exception("Error, package is not InfExtensionPackage");
@@ -128,7 +121,7 @@ namespace BootstrapperUX.Models.InstallerHandlers
 					 " -c \"" + m_model.BundlePaths.BundleCachePath + "\" -ic \"" + m_model.BundlePaths.InfCacheFilePath + "\" -l \"[WixBundleLog_Pre_Install]\"";
 			}
 
-			return rs;
+			return requestState;
 		}
 
 		void OnBurnEvent_PlanBegin(object sender, PlanBeginEventArgs e)
